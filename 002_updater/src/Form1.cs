@@ -38,7 +38,7 @@ namespace updater
             catch(Exception er)
             {
                 await AddLog.InsertAsync(er.Message);
-                nom++;
+                nom = (nom + 1) % UrlServers.Count; //следующий сервер, после последнего снова первый
                 error++;
                 if (error < 5)
                 {
@@ -119,7 +119,7 @@ namespace updater
             catch { }
 
             Process process = new Process();
-            string pachToLauncher = "Update_check3.exe";
+            string pachToLauncher = Path.Combine(pach, "Update_check3.exe");
             process.StartInfo.FileName = pachToLauncher; //имя запускаемого файла
             process.Start();
             Application.Exit();

@@ -1,0 +1,115 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Threading;
+using Xunit;
+
+// Runs the built updater_ch3.exe under Mono and Xvfb against the download server's stand-in (stubs/server.py).
+public class UpdaterTests : IDisposable
+{
+    static readonly string Root = FindRoot();
+    static readonly string Configuration = new DirectoryInfo(AppContext.BaseDirectory).Parent.Name;
+    readonly string work = Directory.CreateTempSubdirectory("updater-").FullName;
+    readonly string app, served;
+    readonly Process server;
+
+    public UpdaterTests()
+    {
+        app = Directory.CreateDirectory(Path.Combine(work, "app")).FullName;
+        served = Directory.CreateDirectory(Path.Combine(work, "srv", "download", "UpdateCheck3", "1000000")).FullName;
+        File.Copy(Path.Combine(Root, "002_updater", "src", "bin", Configuration, "net48", "updater_ch3.exe"), Path.Combine(app, "updater_ch3.exe"));
+        File.Copy(Path.Combine(Root, "stubs", "Update_check3", "bin", Configuration, "net48", "Update_check3.exe"), Path.Combine(app, "Update_check3.exe"));
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        Port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        server = Process.Start(new ProcessStartInfo("python3") { ArgumentList = { Path.Combine(Root, "stubs", "server.py"), Port.ToString(), Path.Combine(work, "srv") }, RedirectStandardError = true });
+        server.BeginErrorReadLine();
+        for (var i = 0; i < 100; i++)
+        {
+            try { using var c = new TcpClient("127.0.0.1", Port); break; } catch (SocketException) { Thread.Sleep(100); }
+        }
+    }
+
+    int Port { get; }
+
+    static string FindRoot()
+    {
+        var dir = new DirectoryInfo(AppContext.BaseDirectory);
+        while (!File.Exists(Path.Combine(dir.FullName, "GameClub.slnx"))) dir = dir.Parent;
+        return dir.FullName;
+    }
+
+    string Serve(string name, string text)
+    {
+        var path = Path.Combine(served, name);
+        Directory.CreateDirectory(Path.GetDirectoryName(path));
+        File.WriteAllText(path, text);
+        return Convert.ToHexStringLower(MD5.HashData(File.ReadAllBytes(path)));
+    }
+
+    void ServeList(params (string pach, string hesh)[] entries) =>
+        File.WriteAllText(Path.Combine(served, "listfiles.xml"), "<?xml version=\"1.0\"?><Catalog><Paches>"
+            + string.Concat(entries.Select(e => $"<PachList><Pach>{e.pach}</Pach><Hesh>{e.hesh}</Hesh></PachList>")) + "</Paches></Catalog>");
+
+    Process StartUpdater()
+    {
+        var start = new ProcessStartInfo("xvfb-run") { ArgumentList = { "-a", "mono", Path.Combine("app", "updater_ch3.exe") }, WorkingDirectory = work }; // started from another folder
+        start.Environment["http_proxy"] = "http://127.0.0.1:" + Port;
+        return Process.Start(start);
+    }
+
+    string LogPath => Path.Combine(work, $"log-{DateTime.Now.Month}-{DateTime.Now.Day}.log");
+    string Log() => File.ReadAllText(LogPath);
+
+    [Fact]
+    public void UpdatesChangedAndMissingFilesThenStartsTheMainProgram()
+    {
+        File.WriteAllText(Path.Combine(app, "a.txt"), "old");
+        File.WriteAllText(Path.Combine(work, "srv", "download", "UpdateCheck3", "x"), "outside");
+        var updater = File.ReadAllBytes(Path.Combine(app, "updater_ch3.exe"));
+        ServeList(("a.txt", Serve("a.txt", "new a")), ("sub/b.txt", Serve("sub/b.txt", "new b")), ("../x", "0"), ("updater_ch3.exe", Serve("updater_ch3.exe", "not me")));
+
+        using var run = StartUpdater();
+        try
+        {
+            Assert.True(run.WaitForExit(60000));
+            Assert.Equal(0, run.ExitCode);
+        }
+        finally { run.Kill(true); }
+
+        Assert.Equal("new a", File.ReadAllText(Path.Combine(app, "a.txt")));
+        Assert.Equal("new b", File.ReadAllText(Path.Combine(app, "sub", "b.txt")));
+        Assert.False(File.Exists(Path.Combine(work, "x")));
+        Assert.Equal(updater, File.ReadAllBytes(Path.Combine(app, "updater_ch3.exe")));
+        for (var i = 0; i < 100 && !File.Exists(Path.Combine(app, "Update_check3.started")); i++) Thread.Sleep(100);
+        Assert.True(File.Exists(Path.Combine(app, "Update_check3.started")));
+        Assert.Contains("Skip ../x", Log());
+        Assert.Contains("DownloadFile http://download.updates.example/download/UpdateCheck3/1000000/sub/b.txt", Log());
+    }
+
+    [Fact]
+    public void AFailedCheckIsTriedOnceMore()
+    {
+        Serve("listfiles.xml", "not a catalog");
+        using var run = StartUpdater();
+        int Checks() => File.Exists(LogPath) ? Log().Split("DownloadFile http://download.updates.example/download/UpdateCheck3/1000000/listfiles.xml").Length - 1 : 0;
+        try
+        {
+            for (var i = 0; i < 300 && Checks() < 2; i++) Thread.Sleep(100);
+            Assert.Equal(2, Checks());
+            Assert.Contains("There is an error in XML document", Log());
+        }
+        finally { run.Kill(true); }
+    }
+
+    public void Dispose()
+    {
+        server.Kill(true);
+        Directory.Delete(work, true);
+    }
+}

@@ -1,0 +1,62 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading.Tasks;
+using RgAuthWcf;
+using WCF;
+using Xunit;
+
+public class AuthDataTests
+{
+    [Fact]
+    public void IdentifiersFallBackWhereTheyCannotBeRead()
+    {
+        var mac = AuthData.MacGet();
+        Assert.True(mac.Length <= 104);
+        Assert.Matches("^(0123456789|[0-9A-F]{12}(,[0-9A-F]{12})*,?)$", mac);
+        Assert.Equal("0123456789", AuthData.IdProc()); // no WMI on Linux
+        var wmic = AuthData.GetWMIC();
+        Assert.Matches("^[0-9a-f]{32}$", wmic);
+        Assert.Equal(wmic, AuthData.GetWMIC());
+        Assert.Equal(wmic, AuthData.WMIC);
+    }
+
+    [Fact]
+    public void UserFillsIdentifiersAndSharesTheAddressList()
+    {
+        var user = new User("login", "password", "token", Adress.adressList, 2);
+        Assert.Equal(AuthData.MacGet(), user.Mac);
+        Assert.Equal("0123456789", user.Sn_proc);
+        Assert.Equal(AuthData.GetWMIC(), user.wmic);
+        Assert.Equal(Adress.adressList, ConnectSettings.adressList);
+        Assert.Equal(2, ConnectSettings.adress_nomber);
+    }
+}
+
+public class WaitProcCheckTests
+{
+    [Fact]
+    public async Task WaitSuspendedIsFalseForRunningAndEndedProcesses()
+    {
+        var self = Process.GetCurrentProcess();
+        Assert.False(await WaitProcCheck.WaitSuspended(self.Id, self.ProcessName));
+
+        var ended = Process.Start("true");
+        ended.WaitForExit();
+        Assert.False(await WaitProcCheck.WaitSuspended(ended.Id, "true"));
+        var log = $"log-{DateTime.Now.Month}-{DateTime.Now.Day}.log";
+        Assert.Contains(File.ReadLines(log), l => l.Contains("WaitSuspended") && l.Contains(ended.Id.ToString()));
+    }
+
+    [Fact]
+    public async Task StartEndsWhenKillallSetsExitNow()
+    {
+        Exit.exit_now = false;
+        var self = Process.GetCurrentProcess();
+        var watch = WaitProcCheck.Start(self.Id, self.ProcessName);
+        await Task.Delay(700);
+        Assert.False(watch.IsCompleted);
+        await Exit.KillallAsyc("test", false, "test");
+        Assert.Same(watch, await Task.WhenAny(watch, Task.Delay(5000)));
+    }
+}
