@@ -56,15 +56,20 @@ public class UpdaterTests : IDisposable
         File.WriteAllText(Path.Combine(served, "listfiles.xml"), "<?xml version=\"1.0\"?><Catalog><Paches>"
             + string.Concat(entries.Select(e => $"<PachList><Pach>{e.pach}</Pach><Hesh>{e.hesh}</Hesh></PachList>")) + "</Paches></Catalog>");
 
-    Process StartUpdater()
+    // started from another folder; with pressOk a loop clicks the OK of each warning box while the updater runs
+    Process StartUpdater(bool pressOk = false)
     {
-        var start = new ProcessStartInfo("xvfb-run") { ArgumentList = { "-a", "mono", Path.Combine("app", "updater_ch3.exe") }, WorkingDirectory = work }; // started from another folder
+        var run = pressOk ? "mono app/updater_ch3.exe & p=$!; while kill -0 $p 2>/dev/null; do for w in $(xdotool search --name '^OK$'); do xdotool mousemove --window $w 5 5 click 1; done; sleep 0.5; done; wait $p"
+            : "exec mono app/updater_ch3.exe";
+        var start = new ProcessStartInfo("xvfb-run") { ArgumentList = { "-a", "bash", "-c", run }, WorkingDirectory = work };
         start.Environment["http_proxy"] = "http://127.0.0.1:" + Port;
         return Process.Start(start);
     }
 
     string LogPath => Path.Combine(work, $"log-{DateTime.Now.Month}-{DateTime.Now.Day}.log");
     string Log() => File.ReadAllText(LogPath);
+    int Count(string line) => File.Exists(LogPath) ? Log().Split(line).Length - 1 : 0;
+    const string ListDownload = "DownloadFile http://download.updates.example/download/UpdateCheck3/1000000/listfiles.xml";
 
     [Fact]
     public void UpdatesChangedAndMissingFilesThenStartsTheMainProgram()
@@ -97,14 +102,26 @@ public class UpdaterTests : IDisposable
     {
         Serve("listfiles.xml", "not a catalog");
         using var run = StartUpdater();
-        int Checks() => File.Exists(LogPath) ? Log().Split("DownloadFile http://download.updates.example/download/UpdateCheck3/1000000/listfiles.xml").Length - 1 : 0;
         try
         {
-            for (var i = 0; i < 300 && Checks() < 2; i++) Thread.Sleep(100);
-            Assert.Equal(2, Checks());
+            for (var i = 0; i < 300 && Count(ListDownload) < 2; i++) Thread.Sleep(100);
+            Assert.Equal(2, Count(ListDownload));
             Assert.Contains("There is an error in XML document", Log());
         }
         finally { run.Kill(true); }
+    }
+
+    [Fact]
+    public void AFailedDownloadIsLoggedAndTriedAgainUntilFiveErrors()
+    {
+        using var run = StartUpdater(pressOk: true); // no listfiles.xml is served: 404
+        try
+        {
+            Assert.True(run.WaitForExit(60000));
+        }
+        finally { run.Kill(true); }
+        Assert.Equal(5, Count("Error The remote server returned an error: (404)"));
+        Assert.Equal(5, Count(ListDownload));
     }
 
     public void Dispose()

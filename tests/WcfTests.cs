@@ -6,15 +6,19 @@ using RgAuthWcf;
 using WCF;
 using Xunit;
 
+[Collection("WCF log")] // one log file: its writers take turns
 public class AuthDataTests
 {
+    internal static string Log => $"log-{DateTime.Now.Month}-{DateTime.Now.Day}.log";
+
     [Fact]
     public void IdentifiersFallBackWhereTheyCannotBeRead()
     {
         var mac = AuthData.MacGet();
         Assert.True(mac.Length <= 104);
         Assert.Matches("^(0123456789|[0-9A-F]{12}(,[0-9A-F]{12})*,?)$", mac);
-        Assert.Equal("0123456789", AuthData.IdProc()); // no WMI on Linux
+        Assert.Equal("0123456789", AuthData.IdProc()); // no WMI on Linux: logged, then the fallback
+        Assert.Contains(File.ReadLines(Log), l => l.Contains(" IdProc "));
         var wmic = AuthData.GetWMIC();
         Assert.Matches("^[0-9a-f]{32}$", wmic);
         Assert.Equal(wmic, AuthData.GetWMIC());
@@ -33,6 +37,7 @@ public class AuthDataTests
     }
 }
 
+[Collection("WCF log")]
 public class WaitProcCheckTests
 {
     [Fact]
@@ -44,8 +49,7 @@ public class WaitProcCheckTests
         var ended = Process.Start("true");
         ended.WaitForExit();
         Assert.False(await WaitProcCheck.WaitSuspended(ended.Id, "true"));
-        var log = $"log-{DateTime.Now.Month}-{DateTime.Now.Day}.log";
-        Assert.Contains(File.ReadLines(log), l => l.Contains("WaitSuspended") && l.Contains(ended.Id.ToString()));
+        Assert.Contains(File.ReadLines(AuthDataTests.Log), l => l.Contains("WaitSuspended") && l.Contains(ended.Id.ToString()));
     }
 
     [Fact]
