@@ -11,8 +11,8 @@ using Xunit;
 // Runs the built updater_ch3.exe under Mono and Xvfb against the download server's stand-in (stubs/server.py).
 public class UpdaterTests : IDisposable
 {
-    static readonly string Root = FindRoot();
-    static readonly string Configuration = new DirectoryInfo(AppContext.BaseDirectory).Parent.Name;
+    internal static readonly string Root = FindRoot();
+    internal static readonly string Configuration = new DirectoryInfo(AppContext.BaseDirectory).Parent.Name;
     readonly string work = Directory.CreateTempSubdirectory("updater-").FullName;
     readonly string app, served;
     readonly Process server;
@@ -23,11 +23,15 @@ public class UpdaterTests : IDisposable
         served = Directory.CreateDirectory(Path.Combine(work, "srv", "download", "UpdateCheck3", "1000000")).FullName;
         File.Copy(Path.Combine(Root, "002_updater", "src", "bin", Configuration, "net48", "updater_ch3.exe"), Path.Combine(app, "updater_ch3.exe"));
         File.Copy(Path.Combine(Root, "stubs", "Update_check3", "bin", Configuration, "net48", "Update_check3.exe"), Path.Combine(app, "Update_check3.exe"));
+        // the stand-in's certificate, trusted by Mono from the user store of the updater's HOME
+        Process.Start(new ProcessStartInfo("bash") { ArgumentList = { "-c", "openssl req -x509 -newkey rsa:2048 -nodes -days 1 -subj /CN=download.updates.example"
+            + " -addext subjectAltName=DNS:download.updates.example -keyout key.pem -out cert.pem 2>/dev/null && t=home/.config/.mono/new-certs/Trust"
+            + " && mkdir -p $t && cp cert.pem $t/$(openssl x509 -in cert.pem -noout -subject_hash).0 && cat key.pem >> cert.pem" }, WorkingDirectory = work }).WaitForExit();
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
         Port = ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
-        server = Process.Start(new ProcessStartInfo("python3") { ArgumentList = { Path.Combine(Root, "stubs", "server.py"), Port.ToString(), Path.Combine(work, "srv") }, RedirectStandardError = true });
+        server = Process.Start(new ProcessStartInfo("python3") { ArgumentList = { Path.Combine(Root, "stubs", "server.py"), Port.ToString(), Path.Combine(work, "srv"), Path.Combine(work, "cert.pem") }, RedirectStandardError = true });
         server.BeginErrorReadLine();
         for (var i = 0; i < 100; i++)
         {
@@ -63,13 +67,14 @@ public class UpdaterTests : IDisposable
             : "exec mono app/updater_ch3.exe";
         var start = new ProcessStartInfo("xvfb-run") { ArgumentList = { "-a", "bash", "-c", run }, WorkingDirectory = work };
         start.Environment["http_proxy"] = "http://127.0.0.1:" + Port;
+        start.Environment["HOME"] = Path.Combine(work, "home");
         return Process.Start(start);
     }
 
     string LogPath => Path.Combine(work, $"log-{DateTime.Now.Month}-{DateTime.Now.Day}.log");
     string Log() => File.ReadAllText(LogPath);
     int Count(string line) => File.Exists(LogPath) ? Log().Split(line).Length - 1 : 0;
-    const string ListDownload = "DownloadFile http://download.updates.example/download/UpdateCheck3/1000000/listfiles.xml";
+    const string ListDownload = "DownloadFile https://download.updates.example/download/UpdateCheck3/1000000/listfiles.xml";
 
     [Fact]
     public void UpdatesChangedAndMissingFilesThenStartsTheMainProgram()
@@ -94,7 +99,7 @@ public class UpdaterTests : IDisposable
         for (var i = 0; i < 100 && !File.Exists(Path.Combine(app, "Update_check3.started")); i++) Thread.Sleep(100);
         Assert.True(File.Exists(Path.Combine(app, "Update_check3.started")));
         Assert.Contains("Skip ../x", Log());
-        Assert.Contains("DownloadFile http://download.updates.example/download/UpdateCheck3/1000000/sub/b.txt", Log());
+        Assert.Contains("DownloadFile https://download.updates.example/download/UpdateCheck3/1000000/sub/b.txt", Log());
     }
 
     [Fact]

@@ -20,7 +20,7 @@ namespace updater
         public delegate void UIThenderMetod(); //интерфейс для показа и скрытия формы без параметров
         public delegate void UIThenderMetodMesage(string mesage); //интерфейс для метода публикации сообщений на форме
         private string title = "Проверка обновлений";
-        List<string> UrlServers = new List<string> { "http://download.updates.example" };//адреса серверов загрузки
+        List<string> UrlServers = new List<string> { "https://download.updates.example" };//адреса серверов загрузки
 
         WebClient wc = new WebClient();
 
