@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using RgAuthWcf;
 using WCF;
@@ -17,6 +18,10 @@ public class AuthDataTests
         var mac = AuthData.MacGet();
         Assert.True(mac.Length <= 104);
         Assert.Matches("^(0123456789|[0-9A-F]{12}(,[0-9A-F]{12})*,?)$", mac);
+        // in a new network namespace only the loopback adapter is left: the host name's IPv4 addresses are taken
+        var example = Process.Start(new ProcessStartInfo("unshare") { ArgumentList = { "-n", "dotnet",
+            Path.Combine(UpdaterTests.Root, "examples", "bin", UpdaterTests.Configuration, "net10.0", "Example.dll") }, RedirectStandardOutput = true });
+        Assert.Contains(example.StandardOutput.ReadToEnd().Split('\n'), l => Regex.IsMatch(l, @"^Mac: \d+\.\d+\.\d+\.\d+(,\d+\.\d+\.\d+\.\d+)*$"));
         Assert.Equal("0123456789", AuthData.IdProc()); // no WMI on Linux: logged, then the fallback
         Assert.Contains(File.ReadLines(Log), l => l.Contains(" IdProc "));
         var wmic = AuthData.GetWMIC();

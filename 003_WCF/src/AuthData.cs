@@ -24,8 +24,8 @@ public class AuthData
         var str = string.Empty;
         try
         {
-            var objSearcher = new ManagementObjectSearcher(new SelectQuery("Win32_processor"));
-            var collection = objSearcher.Get();
+            using var objSearcher = new ManagementObjectSearcher(new SelectQuery("Win32_processor"));
+            using var collection = objSearcher.Get();
             foreach (ManagementObject mo in collection)
             {
                 try
@@ -51,8 +51,8 @@ public class AuthData
         var str = string.Empty;
         try
         {
-            var objSearcher = new ManagementObjectSearcher(new SelectQuery("Win32_BaseBoard"));
-            var collection = objSearcher.Get();
+            using var objSearcher = new ManagementObjectSearcher(new SelectQuery("Win32_BaseBoard"));
+            using var collection = objSearcher.Get();
             foreach (ManagementObject mo in collection)
             {
                 try
@@ -76,13 +76,17 @@ public class AuthData
         var str = string.Empty;
         try
         {
-            var objSearcher = new ManagementObjectSearcher(new SelectQuery("Win32_VideoController"));
-            var collection = objSearcher.Get();
+            using var objSearcher = new ManagementObjectSearcher(new SelectQuery("Win32_VideoController"));
+            using var collection = objSearcher.Get();
             foreach (ManagementObject mo in collection)
             {
-                // Unlike the other readers, this loop has no inner catch. One adapter with a
-                // missing property ends the whole loop, and the adapters already read are kept.
-                str += mo["VideoProcessor"].ToString().Trim() + " " + mo["AdapterRAM"].ToString().Trim() + ",";
+                try
+                {
+                    str += mo["VideoProcessor"].ToString().Trim() + " " + mo["AdapterRAM"].ToString().Trim() + ",";
+                }
+                catch
+                {
+                }
             }
         }
         catch (Exception ex)
@@ -97,8 +101,8 @@ public class AuthData
         var str = string.Empty;
         try
         {
-            var objSearcher = new ManagementObjectSearcher(new SelectQuery("Win32_PhysicalMemory"));
-            var collection = objSearcher.Get();
+            using var objSearcher = new ManagementObjectSearcher(new SelectQuery("Win32_PhysicalMemory"));
+            using var collection = objSearcher.Get();
             foreach (ManagementObject mo in collection)
             {
                 try
@@ -122,8 +126,8 @@ public class AuthData
         var str = string.Empty;
         try
         {
-            var objSearcher = new ManagementObjectSearcher(new SelectQuery("Win32_PhysicalMedia"));
-            var collection = objSearcher.Get();
+            using var objSearcher = new ManagementObjectSearcher(new SelectQuery("Win32_PhysicalMedia"));
+            using var collection = objSearcher.Get();
             foreach (ManagementObject mo in collection)
             {
                 try
@@ -204,9 +208,8 @@ public class AuthData
             // "001122334455,66778899AABB".
             if (MacList.Count > 0) result = string.Join(",", MacList);
 
-            // When no adapter qualifies, result becomes "0123456789". The IPv4 addresses are added
-            // to MacList, which is not joined into result after this point, so the returned value
-            // stays "0123456789".
+            // When no adapter qualifies, the IPv4 addresses of the host name are joined instead;
+            // "0123456789" stays only when there are none.
             if (result == String.Empty)//Определение по IP адресу
             {
                 result = "0123456789";
@@ -225,7 +228,7 @@ public class AuthData
                         }
                     }
                 }
-
+                if (MacList.Count > 0) result = string.Join(",", MacList);
             }
             // The result is cut to 104 characters, which fits eight 12-character addresses with
             // their commas.
@@ -249,8 +252,8 @@ public class AuthData
         try
         {
             const string query = "Select ProcessorId FROM Win32_Processor";
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher(query);
-            ManagementObjectCollection moCollection = searcher.Get();
+            using ManagementObjectSearcher searcher = new ManagementObjectSearcher(query);
+            using ManagementObjectCollection moCollection = searcher.Get();
 
             foreach (ManagementObject mo in moCollection)
             {

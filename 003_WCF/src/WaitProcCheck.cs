@@ -38,7 +38,7 @@ namespace WCF
             bool result = false;
             try
             {
-                Process process = Process.GetProcessById(procID);
+                using Process process = Process.GetProcessById(procID);
                 ProcessThreadCollection collection = process.Threads;
                 foreach (ProcessThread thread in collection)
                 {
