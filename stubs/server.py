@@ -4,12 +4,13 @@
 # Usage: python3 stubs/server.py PORT FOLDER CERT; the updater reaches it with http_proxy=http://127.0.0.1:PORT
 import functools, http.server, ssl, sys, urllib.parse
 
+context = ssl.SSLContext(ssl.PROTOCOL_TLS_SERVER)
+context.load_cert_chain(sys.argv[3])
+
 class Handler(http.server.SimpleHTTPRequestHandler):
     def do_CONNECT(self):
         self.send_response(200)
         self.end_headers()
-        context = ssl.SSLContext(ssl.PROTOCOL_TLS_SERVER)
-        context.load_cert_chain(sys.argv[3])
         self.request = context.wrap_socket(self.connection, server_side=True)
         self.setup()
         self.close_connection = False
