@@ -119,8 +119,7 @@ namespace updater
             catch { }
 
             Process process = new Process();
-            string pachToLauncher = Path.Combine(pach, "Update_check3.exe");
-            process.StartInfo.FileName = pachToLauncher; //имя запускаемого файла
+            process.StartInfo.FileName = Path.Combine(pach, "Update_check3.exe"); //имя запускаемого файла
             process.Start();
             Application.Exit();
         }
