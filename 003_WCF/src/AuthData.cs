@@ -162,7 +162,7 @@ public class AuthData
             var id = GetPhysicalMedia();//Серийные номера накопителей
             // A reader that fails returns what it has read so far, possibly empty, so the hash
             // still gets computed from the other parts.
-            hw = UtilityUC.Utility.CalculateHash(proc + board + video + mem + id).ToString();
+            hw = UtilityUC.Utility.CalculateHash(proc + board + video + mem + id);
         }
         catch (Exception ex)
         {
